@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace MELNEDOR.PUN
+{
+	public class CharacterNetwork : MonoBehaviour
+	{
+	}
+}
