@@ -56,8 +56,8 @@ namespace MELNEDOR.PUN.Shooter
 				this.targetPosition.targetPosition = this.targetPosition.offset;
 				this.character.characterLocomotion.overrideFaceDirectionTarget = this.targetPosition;
 			}
-			shooter.SetPitch(Mathf.SmoothDampAngle(prevAngle, angle, ref angleVelocity, ANGLE_SMOOTH));
-			prevAngle = angle;
+			prevAngle = Mathf.SmoothDampAngle(prevAngle, angle, ref angleVelocity, ANGLE_SMOOTH);
+			shooter.SetPitch(prevAngle);
 		}
 
 		internal void SetValues(Vector3 pointShootingRaycast, Vector3 pointShootingWeapon, float angle, AimTo aimTo)
