@@ -43,9 +43,9 @@ void Step(string title, int frames, Action<CharacterShooter> job)
 void Print(string title)
 {
 	Console.WriteLine($"== {title} (crosshair: {(WeaponCrosshair.Instance ? "on" : "off")})");
+	string id = room.ammo.ammoID;
 	foreach (CharacterShooter s in room.players.Concat<CharacterShooter>(room.characters))
 	{
-		string id = room.ammo.ammoID;
 		Vector3? face = s.character.characterLocomotion.overrideFaceDirectionTarget?.targetPosition;
 		Console.WriteLine($"   {s.name} on client {s.GetComponent<PhotonView>().Client}: weapon {Name(s.currentWeapon)}, ammo {Name(s.currentAmmo)}, " +
 			$"clip {s.GetAmmoInClip(id)}, storage {s.GetAmmoInStorage(id)}, aiming {s.isAiming}, charging {s.isChargingShot}, " +
