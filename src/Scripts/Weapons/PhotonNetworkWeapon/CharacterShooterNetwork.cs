@@ -85,7 +85,7 @@ namespace MELNEDOR.PUN.Shooter
             eventChargedShotStart.AddListener(this.OnChargedStart);
             eventChargedShotStop.AddListener(this.OnChargedStop);
             ammoData.AddListenerStorageChange(this.OnAmmoStorageChange);
-            ammoData.AddListenerClipChange(this.OnAmmoCipChange);
+            ammoData.AddListenerClipChange(this.OnAmmoClipChange);
         }
 
         private void ResetFlags()
@@ -97,11 +97,11 @@ namespace MELNEDOR.PUN.Shooter
             isHolstering = false;
         }
 
-        private void OnAmmoCipChange(string ammoId, int amount)
+        private void OnAmmoClipChange(string ammoId, int amount)
         {
             if (debug)
             {
-                Debug.LogFormat("OnAmmoCipChange isMine: {0} ammoId: {1} amount: {2}", photonView.IsMine, ammoId, amount);
+                Debug.LogFormat("OnAmmoClipChange isMine: {0} ammoId: {1} amount: {2}", photonView.IsMine, ammoId, amount);
             }
 
             if (photonView.IsMine)
@@ -129,7 +129,7 @@ namespace MELNEDOR.PUN.Shooter
             eventChargedShotStart.RemoveListener(this.OnChargedStart);
             eventChargedShotStop.RemoveListener(this.OnChargedStop);
             ammoData.RmvListenerStorageChange(this.OnAmmoStorageChange);
-            ammoData.RmvListenerClipChange(this.OnAmmoCipChange);
+            ammoData.RmvListenerClipChange(this.OnAmmoClipChange);
         }
 
         private void OnChargedStop(Weapon weapon, Ammo ammo)
