@@ -106,7 +106,7 @@ namespace MELNEDOR.PUN.Shooter
 
             if (photonView.IsMine)
             {
-                photonView.RPC("AmmoClip", RpcTarget.Others, new object[] { ammoId, amount });
+                photonView.RPC("AmmoClip", RpcTarget.Others, ammoId, amount);
             }
         }
 
@@ -119,7 +119,7 @@ namespace MELNEDOR.PUN.Shooter
             
             if (photonView.IsMine)
             {
-                photonView.RPC("AmmoStorage", RpcTarget.Others, new object[] { ammoId, amount });
+                photonView.RPC("AmmoStorage", RpcTarget.Others, ammoId, amount);
             }
         }
 

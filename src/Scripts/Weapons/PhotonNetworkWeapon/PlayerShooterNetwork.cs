@@ -125,7 +125,7 @@ namespace MELNEDOR.PUN.Shooter
 		{
 			if (!photonView.IsMine) return;
 			if (debug) Debug.LogWarningFormat("Send Shoot isMine: {0} isAiming: {1} canShot: {2}",
-			photonView.IsMine, isAiming, currentAmmo.CanShoot((CharacterShooter)this));
+			photonView.IsMine, isAiming, currentAmmo.CanShoot(this));
 			photonView.RPC("NShoot", RpcTarget.Others, GetAmmoInClip(currentAmmo.ammoID), GetAmmoInStorage(currentAmmo.ammoID));
 		}
 		void OnAmmoStorageChange(string ammoId, int amount)
@@ -141,7 +141,7 @@ namespace MELNEDOR.PUN.Shooter
 		{
 			if (!photonView.IsMine) return;
 			if (debug) Debug.LogWarningFormat("Sent ChargedShoot Stop isMine: {0} isAiming: {1} canShot: {2}",
-			photonView.IsMine, isAiming, currentAmmo.CanShoot((CharacterShooter)this));
+			photonView.IsMine, isAiming, currentAmmo.CanShoot(this));
 			photonView.RPC("NChargedStop", RpcTarget.Others);
 		}
 
@@ -149,13 +149,13 @@ namespace MELNEDOR.PUN.Shooter
 		{
 			if (!photonView.IsMine) return;
 			if (debug) Debug.LogWarningFormat("Sent ChargedShoot Start isMine: {0} isAiming: {1} canShot: {2}",
-			photonView.IsMine, isAiming, currentAmmo.CanShoot((CharacterShooter)this));
+			photonView.IsMine, isAiming, currentAmmo.CanShoot(this));
 			photonView.RPC("NChargedStart", RpcTarget.Others);
 		}
 		protected override void OnBeforeExecuteChargedShot()
 		{
 			if (debug) Debug.LogFormat("OnChargedShot isMine: {0} isAiming: {1} canChargeShot: {2}",
-			photonView.IsMine, isAiming, currentAmmo.CanExecuteChargedShoot((CharacterShooter)this));
+			photonView.IsMine, isAiming, currentAmmo.CanExecuteChargedShoot(this));
 			if (photonView.IsMine && isAiming && currentAmmo && currentAmmo.CanExecuteChargedShoot(this))
 			{
 				photonView.RPC("NChargedShot", RpcTarget.Others);
@@ -480,8 +480,7 @@ namespace MELNEDOR.PUN.Shooter
 				stream.SendNext(aiming?.pointShootingRaycast ?? Vector3.zero);
 				stream.SendNext(aiming == null ? 0 : (int)aiming.aimTo);
 				stream.SendNext(aimIK ? aimIK.GetAimAngle() : 0f);
-				Vector3 v3 = new Vector3(currPrecision, targPrecision, veloPrecision);
-				stream.SendNext(v3);
+				stream.SendNext(new Vector3(currPrecision, targPrecision, veloPrecision));
 			}
 			else
 			{
