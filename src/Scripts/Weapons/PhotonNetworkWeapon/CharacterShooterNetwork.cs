@@ -248,7 +248,7 @@ namespace MELNEDOR.PUN.Shooter
 
             if (aimingNetwork == null) aimingNetwork = new AimingNetwork(this);
 
-            if (!currentWeapon || !currentWeapon) return;
+            if (!currentWeapon) return;
 
             RequireAimIK();
 

@@ -246,7 +246,6 @@ namespace MELNEDOR.PUN.Shooter
 				aimingNetwork = new AimingNetwork(this);
 			}
 			if (!currentWeapon) return;
-			if (!currentWeapon) return;
 			this.RequireAimIK();
 			if (this.isChargingShot)
 			{
