@@ -439,9 +439,9 @@ namespace MELNEDOR.PUN.Shooter
             }
 
             CharacterAmmoData data = (CharacterAmmoData)JsonUtility.FromJson(jsonAmmoData, this.GetSaveDataType());
-            foreach (CharacterAmmoData.Data amodData in data.Values)
+            foreach (CharacterAmmoData.Data ammoEntry in data.Values)
             {
-                amodData.shotTime = -1000;
+                ammoEntry.shotTime = -1000;
             }
 
             OnLoad(data);

@@ -121,7 +121,7 @@ namespace MELNEDOR.PUN.Shooter
 			isDrawing = false;
 			isHolstering = false;
 		}
-		void OnShoot(Weapon weaponTemp, Ammo ammoTemp)
+		void OnShoot(Weapon weapon, Ammo ammo)
 		{
 			if (!photonView.IsMine) return;
 			if (debug) Debug.LogWarningFormat("Send Shoot isMine: {0} isAiming: {1} canShot: {2}",
@@ -163,10 +163,10 @@ namespace MELNEDOR.PUN.Shooter
 		}
 		protected override void OnBeforeReload()
 		{
-			int a = GetAmmoInClip(currentAmmo.ammoID);
-			int b = GetAmmoInStorage(currentAmmo.ammoID);
+			int currentClip = GetAmmoInClip(currentAmmo.ammoID);
+			int currentStorage = GetAmmoInStorage(currentAmmo.ammoID);
 			if (debug) Debug.LogFormat("OnBeforeReload isMine: {0} isReloading: {1} currentClip: {2} currentStorage: {3}",
-				photonView.IsMine, isReloading, a, b);
+				photonView.IsMine, isReloading, currentClip, currentStorage);
 			if (photonView.IsMine)
 			{
 				photonView.RPC("NBeforeReload", RpcTarget.Others);
@@ -180,13 +180,13 @@ namespace MELNEDOR.PUN.Shooter
 		protected override void OnAfterReload()
 		{
 			base.OnAfterReload();
-			int a = GetAmmoInClip(currentAmmo.ammoID);
-			int b = GetAmmoInStorage(currentAmmo.ammoID);
+			int currentClip = GetAmmoInClip(currentAmmo.ammoID);
+			int currentStorage = GetAmmoInStorage(currentAmmo.ammoID);
 			if (debug) Debug.LogFormat("OnAfterReload isMine: {0} isReloading: {1} networkAmmoClip: {2} networkAmmoStorage: {3}",
 				photonView.IsMine, isReloading, networkAmmoClip, networkAmmoStorage);
 			if (photonView.IsMine)
 			{
-				photonView.RPC("NAfterReload", RpcTarget.Others, a, b);
+				photonView.RPC("NAfterReload", RpcTarget.Others, currentClip, currentStorage);
 			}
 		}
 		protected override void OnBeforeEquipWeapon()
@@ -301,10 +301,10 @@ namespace MELNEDOR.PUN.Shooter
 		{
 			if (debug)
 			{
-				int a = GetAmmoInClip(currentAmmo.ammoID);
-				int b = GetAmmoInStorage(currentAmmo.ammoID);
+				int currentClip = GetAmmoInClip(currentAmmo.ammoID);
+				int currentStorage = GetAmmoInStorage(currentAmmo.ammoID);
 				Debug.LogWarningFormat("Network BeforeReload sender: {0} currentClip: {1} currentStorage: {2} ",
-				info.Sender, a, b);
+				info.Sender, currentClip, currentStorage);
 			}
 			ResetFlags();
 			StartCoroutine(Reload());
@@ -315,10 +315,10 @@ namespace MELNEDOR.PUN.Shooter
 		{
 			if (debug)
 			{
-				int a = GetAmmoInClip(currentAmmo.ammoID);
-				int b = GetAmmoInStorage(currentAmmo.ammoID);
+				int currentClip = GetAmmoInClip(currentAmmo.ammoID);
+				int currentStorage = GetAmmoInStorage(currentAmmo.ammoID);
 				Debug.LogWarningFormat("Network AfterReload sender: {0} currentClip: {1} currentStorage: {2} remoteClip: {3} remoteStorage: {4}",
-				info.Sender, a, b, ammoClip, ammoStorage);
+				info.Sender, currentClip, currentStorage, ammoClip, ammoStorage);
 			}
 			ResetFlags();
 			SetAmmoToClip(currentAmmo.ammoID, ammoClip);
@@ -372,8 +372,8 @@ namespace MELNEDOR.PUN.Shooter
 		{
 			if (debug)
 			{
-				int b = GetAmmoInStorage(currentAmmo.ammoID);
-				Debug.LogWarningFormat("Network AmmoStorage sender: {0}, ammoID: {1}, remoteStorage: {2} currentStorage: {3}", info.Sender, ammoID, amount, b);
+				int currentStorage = GetAmmoInStorage(currentAmmo.ammoID);
+				Debug.LogWarningFormat("Network AmmoStorage sender: {0}, ammoID: {1}, remoteStorage: {2} currentStorage: {3}", info.Sender, ammoID, amount, currentStorage);
 			}
 			SetAmmoToStorage(ammoID, amount);
 		}
@@ -489,10 +489,10 @@ namespace MELNEDOR.PUN.Shooter
 				pointShootingRaycast = (Vector3)stream.ReceiveNext();
 				aimTo = (AimingNetwork.AimTo)(int)stream.ReceiveNext();
 				aimAngle = (float)stream.ReceiveNext();
-				Vector3 v3 = (Vector3)stream.ReceiveNext();
-				currPrecision = v3.x;
-				targPrecision = v3.y;
-				veloPrecision = v3.z;
+				Vector3 precision = (Vector3)stream.ReceiveNext();
+				currPrecision = precision.x;
+				targPrecision = precision.y;
+				veloPrecision = precision.z;
 			}
 		}
 		//=================================================
